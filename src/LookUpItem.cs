@@ -1,15 +1,11 @@
 using System;
 using System.Linq;
 using System.Text;
-using Bralerio.AppServices.DataAccess.IDAL.VMGold.MI.LookUpDAL;
 using Bralerio.Shared;
 using Bralerio.Shared.DataAccess;
 using System.Data;
 using Bralerio.Shared.VMGold.MI;
-using Bralerio.Shared.CommonLibrary;
 using Bralerio.Shared.VMGold;
-using Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI.CommonLib;
-using Bralerio.Shared.VMGold.MI.Common;
 using System.Data.SqlClient;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI

@@ -5,7 +5,6 @@ using Bralerio.Shared;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.VMGold.MI;
 using Bralerio.Shared.VMGold;
-using Bralerio.AppServices.DataAccess.IDAL.VMGold.MI.LookUpDAL;
 
 
 
