@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Bralerio.Shared;
@@ -118,10 +119,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
                 case MILookUpType.PROD_MAST:
                     if (parameters == null)
                     {
-                        queryString.Append("SELECT 0 as [Select], A.ProdID as [LookUpID],A.ProdName AS LookupDescription ");
+                        queryString.Append("SELECT DISTINCT 0 as [Select], A.ProdID as [LookUpID],A.ProdName AS LookupDescription ");
                         queryString.Append(",A.ProdShorName, B.InsuName, A.ProdTypeCode ,UnitLink");
-                        // Joining UXPolicy lists only products that have policies. A product
-                        // appears once per policy row, because the query has no DISTINCT.
+                        // Joining UXPolicy lists only products that have policies; DISTINCT lists
+                        // each of them once.
                         queryString.Append(" FROM  (" + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".UXPolicy P ");
                         queryString.Append(" INNER Join " + DBSettings.SysDBName + "." + DBSettings.DBObjectOwner + ".UXProdMast AS A  On P.ProdID = A.prodID) ");
                         queryString.Append(" INNER JOIN " + DBSettings.SysDBName + "." + DBSettings.DBObjectOwner + ".UXInsuMast AS B ON A.InsuID=B.InsuID");
@@ -133,7 +134,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
                         // reduced to digits and separators before going into the IN list.
                         string p_InsurerID = SafeIdList(parameters.Item(0).Value);
 
-                        queryString.Append("SELECT 0 as [Select], A.ProdID as [LookUpID],A.ProdName AS LookupDescription ");
+                        queryString.Append("SELECT DISTINCT 0 as [Select], A.ProdID as [LookUpID],A.ProdName AS LookupDescription ");
                         queryString.Append(",A.ProdShorName, B.InsuName, A.ProdTypeCode ,UnitLink");
                         queryString.Append(" FROM  (" + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".UXPolicy P ");
                         queryString.Append(" INNER Join " + DBSettings.SysDBName + "." + DBSettings.DBObjectOwner + ".UXProdMast AS A  On P.ProdID = A.prodID) ");
@@ -478,10 +479,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
                         queryString.Append(" SELECT R.ReceivableID ,D.PremDepoKey , R.DueDate , R.Premium , R.PoliYear ,R.CommReceivable , R.IsReco ,R.Remarks , D.DateOfPaym");
                         queryString.Append(" FROM " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".UXCommReceivable R ");
                         queryString.Append(" INNER JOIN " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".UXPremDepo D ON R.PremDepoKey= D.PremDepoKey ");
-                        // DueDate is sent as literal text in dd/MMM/yyyy form. The month is
-                        // abbreviated using the current culture's month names. PoliKey passes
-                        // through SafeIdList first.
-                        queryString.Append(" Where D.PoliKey =" + SafeIdList(parameters.Item("PoliKey").Value) + " and R.DueDate = '" + Convert.ToDateTime(parameters.Item("DueDate").Value).ToString("dd/MMM/yyyy") + "'");
+                        // DueDate is sent as literal text in dd/MMM/yyyy form, with the
+                        // invariant culture's month names. PoliKey passes through SafeIdList
+                        // first.
+                        queryString.Append(" Where D.PoliKey =" + SafeIdList(parameters.Item("PoliKey").Value) + " and R.DueDate = '" + Convert.ToDateTime(parameters.Item("DueDate").Value).ToString("dd/MMM/yyyy", CultureInfo.InvariantCulture) + "'");
                     }
                     break;
                 case MILookUpType.COMM_RECV_OPEN:
@@ -496,7 +497,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
                         queryString.Append(" SELECT R.ReceivableID ,D.PremDepoKey , R.DueDate , R.Premium , R.PoliYear ,R.CommReceivable , R.IsReco ,R.Remarks , D.DateOfPaym");
                         queryString.Append(" FROM " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".UXCommReceivable R ");
                         queryString.Append(" INNER JOIN " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".UXPremDepo D ON R.PremDepoKey= D.PremDepoKey ");
-                        queryString.Append(" Where D.PoliKey =" + SafeIdList(parameters.Item("PoliKey").Value) + " and R.DueDate = '" + Convert.ToDateTime(parameters.Item("DueDate").Value).ToString("dd/MMM/yyyy") + "'");
+                        queryString.Append(" Where D.PoliKey =" + SafeIdList(parameters.Item("PoliKey").Value) + " and R.DueDate = '" + Convert.ToDateTime(parameters.Item("DueDate").Value).ToString("dd/MMM/yyyy", CultureInfo.InvariantCulture) + "'");
                     }
                     break;
                 case MILookUpType.PRODUCT_BROCHURE_TYPES:
@@ -729,12 +730,12 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
                             Type paramType = dbParameter.Value.GetType();
                             // Only DateTime and String values are quoted, with each apostrophe
                             // doubled. Every other type is written as its ToString text without
-                            // quotes. A DateTime is written in the current culture's default
-                            // format.
+                            // quotes. A DateTime or number is written in the invariant
+                            // culture's default format.
                             if (paramType == typeof(System.DateTime) || paramType == typeof(System.String))
-                                commaSeperatedParams += " '" + dbParameter.Value.ToString().Replace("'", "''") + "' ";
+                                commaSeperatedParams += " '" + Convert.ToString(dbParameter.Value, CultureInfo.InvariantCulture).Replace("'", "''") + "' ";
                             else
-                                commaSeperatedParams += dbParameter.Value.ToString();
+                                commaSeperatedParams += Convert.ToString(dbParameter.Value, CultureInfo.InvariantCulture);
 
                             commaSeperatedParams += ",";
                         }
@@ -798,10 +799,12 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
 
             foreach (char ch in text)
             {
-                // Only digits, commas, spaces, minus signs and dots are kept. For example, "12,
+                // Only digits, commas, spaces, minus signs and dots are kept, and no minus sign
+                // right after another, as "--" would start an SQL comment. For example, "12,
                 // 15" stays "12, 15", and "7;x" becomes "7". Null or empty input gives an empty
                 // string.
-                if (char.IsDigit(ch) || ch == ',' || ch == ' ' || ch == '-' || ch == '.')
+                if (char.IsDigit(ch) || ch == ',' || ch == ' ' || ch == '.'
+                    || (ch == '-' && (safeText.Length == 0 || safeText[safeText.Length - 1] != '-')))
                     safeText.Append(ch);
             }
 

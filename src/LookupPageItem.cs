@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using Bralerio.Shared;
 using Bralerio.Shared.DataAccess;
 using Bralerio.Shared.VMGold.MI;
@@ -162,7 +163,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
                         Type dataType = param.Value.GetType();
                         if (dataType == typeof(DateTime) || dataType == typeof(string))
                         {
-                            sqlCommand += "'" + param.Value.ToString().Trim().Replace("'", "''") + "'";
+                            sqlCommand += "'" + Convert.ToString(param.Value, CultureInfo.InvariantCulture).Trim().Replace("'", "''") + "'";
                         }
                         else if (dataType == typeof(DataView))
                         {
@@ -183,7 +184,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
                         }
                         else
                         {
-                            sqlCommand += param.Value.ToString().Trim();
+                            sqlCommand += Convert.ToString(param.Value, CultureInfo.InvariantCulture).Trim();
                         }
 
                         if (addSeparator)

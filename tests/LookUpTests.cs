@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI;
@@ -12,7 +13,7 @@ public class LookUpTests
 {
     private readonly DataLib dataLib = new DataLib(new SqlServerStandIn(), "VMApp");
     private readonly LookUp lookUp = new LookUp();
-    private readonly string dueDate = new DateTime(2026, 3, 15).ToString("dd/MMM/yyyy");
+    private readonly string dueDate = new DateTime(2026, 3, 15).ToString("dd/MMM/yyyy", CultureInfo.InvariantCulture);
 
     public LookUpTests()
     {
@@ -21,7 +22,7 @@ public class LookUpTests
         Run("INSERT INTO UXInsuMast VALUES (1, 'Life Insurance Corporation', 'LIC', 'lic'), (2, 'Bralerio Life', 'BRL', 'brl'), (7, 'Care Assurance', 'CAR', 'car');"
             + " INSERT INTO UXProdMast VALUES (10, 1, 'Jeevan', 'JV', 'T', 0), (20, 2, 'Growth Plan', 'GP', 'U', 1), (30, 7, 'Care Shield', 'CS', 'T', 0), (40, 7, 'Care Wealth', 'CW', 'U', 1);"
             + " INSERT INTO UXProdGrouNameMapp VALUES (30, 4), (30, 9), (40, 4);"
-            + " INSERT INTO UXPolicy VALUES (100, 20, 2), (101, 30, 7), (102, 40, 7);"
+            + " INSERT INTO UXPolicy VALUES (100, 20, 2), (101, 30, 7), (102, 40, 7), (103, 30, 7);"
             + " INSERT INTO vwInsuProdRide VALUES (30, 1, 'Accident', 'AC', 'a'), (40, 2, 'Waiver', 'WV', 'w');"
             + " INSERT INTO vwULIPFundStatusGet VALUES (101), (102);"
             + " INSERT INTO SXProdCashFlowMast VALUES (1, 30, 'Yearly'), (2, 40, 'Monthly');"
@@ -88,7 +89,11 @@ public class LookUpTests
     [Fact]
     public void CommissionLookupsBuiltAsSql()
     {
+        // The due date goes into the SQL in English month names whatever the culture.
+        CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
         Assert.Equal(new object[] { 600L }, Column(LookUpData(MILookUpType.COMM_RECV_OPEN, "PoliKey", 101, "DueDate", new DateTime(2026, 3, 15)), "ReceivableID"));
+        // "--" would comment out the due date filter.
+        Assert.Throws<Bralerio.AppServices.Exception.Exception>(() => LookUpData(MILookUpType.COMM_RECV_OPEN, "PoliKey", "101--", "DueDate", new DateTime(2026, 3, 15)));
 
         DataTable added = LookUpData(MILookUpType.COMM_RECON_FOR_BILL_POLICY, "Mode", "Add", "ReceivedID", "", "CommBillID", 900, "PoliKey", 101);
         Assert.Equal(new object[] { 700L, 701L }, Column(added, "ReceivedID").OrderBy(id => id).ToArray());
