@@ -91,10 +91,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
 			// DataTable, so callers read tables from the set.
 			LookupPageItem _lookupPageItem=new LookupPageItem();
 			_lookupPageItem.DataLibrary = dataLibrary;
-			DataSet _dsLookupData=null;
-			_dsLookupData=_lookupPageItem.LookUpPageData(lookUpType,parameters);
-
-			return _dsLookupData;
+			return _lookupPageItem.LookUpPageData(lookUpType,parameters);
 		}
 		
 		

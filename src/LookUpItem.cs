@@ -548,7 +548,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
                 case MILookUpType.COMM_RECON_FOR_BILL_POLICY:
                     // This kind reads Mode, ReceivedID, CommBillID and PoliKey by name. All four
                     // must be present even though each branch uses only some of them.
-                    string strMode = (parameters.Item("Mode").Value).ToString();
+                    string strMode = parameters.Item("Mode").Value.ToString();
                     string strRecoId = SafeIdList(parameters.Item("ReceivedID").Value);
                     string strBID = SafeIdList(parameters.Item("CommBillID").Value);
                     string strPolKey = SafeIdList(parameters.Item("PoliKey").Value);
@@ -713,7 +713,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
         /// </summary>
         private DataTable GetLookUpSPBased(string storedProcedureName, DBParameters parameters)
         {
-            DataTable dataTable = null;
             string commaSeperatedParams = "";
 
             try
@@ -749,9 +748,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
 
                 // End of - Forming Comma Seperated Parameters
 
-                dataTable = dataLibrary.GetDataTable("EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + "." + storedProcedureName + " " + commaSeperatedParams);
-
-                return dataTable;
+                return dataLibrary.GetDataTable("EXECUTE " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + "." + storedProcedureName + " " + commaSeperatedParams);
             }
             catch (System.Data.SqlClient.SqlException sE)
             {
@@ -773,13 +770,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
         /// </summary>
         private DataTable GetLookUpQueryBased(string queryString)
         {
-            DataTable dataTable = null;
-
             try
             {
-                dataTable = dataLibrary.GetDataTable(queryString);
-
-                return dataTable;
+                return dataLibrary.GetDataTable(queryString);
             }
             catch (System.Data.SqlClient.SqlException sE)
             {
