@@ -165,7 +165,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
                                 int noOfCategories;
                                 if (Convert.ToString(parameters.Item(1).Value).Trim() != "")
                                 {
-                                    string str = Convert.ToString(parameters.Item(1).Value).Trim();
+                                    string productCategories = Convert.ToString(parameters.Item(1).Value).Trim();
                                     // The category count must match the number of items in the
                                     // comma list. The subquery keeps a product only when it maps
                                     // to every listed category. With "4,9" the count is 2: a
@@ -173,7 +173,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
                                     // one mapped only to 4 counts 1 and is dropped. With "4,4" the
                                     // count is also 2, but each mapping row matches the IN list
                                     // only once.
-                                    noOfCategories = str.Split(',').Length;
+                                    noOfCategories = productCategories.Split(',').Length;
                                     queryString.Append(" SELECT 0 as [Select], A.ProdID as [LookUpID],A.ProdName AS LookupDescription ,A.ProdShorName, B.InsuName");
                                     queryString.Append(" FROM (" + DBSettings.SysDBName + "." + DBSettings.DBObjectOwner + ".UXProdMast AS A ");
                                     queryString.Append(" INNER JOIN " + DBSettings.SysDBName + "." + DBSettings.DBObjectOwner + ".UXInsuMast AS B ON A.InsuID=B.InsuID) ");
@@ -181,7 +181,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
                                     queryString.Append(" (SELECT P.ProdId,COUNT(M.ProdGrouId) AS cntProduct");
                                     queryString.Append(" FROM " + DBSettings.SysDBName + "." + DBSettings.DBObjectOwner + ".UXProdMast P ");
                                     queryString.Append(" INNER JOIN " + DBSettings.SysDBName + "." + DBSettings.DBObjectOwner + ".UXProdGrouNameMapp M ON P.ProdId= M.ProdId");
-                                    queryString.Append(" WHERE M.ProdGrouId IN (" + SafeIdList(str) + ") Group By P.ProdId) AS sub");
+                                    queryString.Append(" WHERE M.ProdGrouId IN (" + SafeIdList(productCategories) + ") Group By P.ProdId) AS sub");
                                     // The category filter is an INNER JOIN, not a WHERE clause.
                                     // That leaves the optional insurer WHERE below as the only
                                     // WHERE in the outer query.
@@ -439,11 +439,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
                     // RE_AGENCY reads UserID and ShowLic by name. Both must exist, and ShowLic
                     // must hold text that Convert.ToBoolean accepts.
                     int p_UserID = Convert.ToInt32(parameters.Item("UserID").Value);
-                    bool Lic = Convert.ToBoolean(parameters.Item("ShowLic").Value.ToString());
+                    bool showLicAgencies = Convert.ToBoolean(parameters.Item("ShowLic").Value.ToString());
 
                     // With ShowLic false, the whole parameter list goes positionally to
                     // spLookUpREAgency.
-                    if (Lic != true)
+                    if (!showLicAgencies)
                     {
                         storedProcedureName = "spLookUpREAgency";
                         dbComm = DBCommandType.StoredProcedure;
@@ -643,66 +643,66 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MI
                 // Clone copies the columns but no rows. The Select column type is changed while
                 // the table is still empty, which DataTable requires. ImportRow then converts each
                 // 0 or -1 into a bool, so 0 gives an unticked box and -1 a ticked one.
-                DataTable dttr = resultDataTable.Clone();
+                DataTable boolSelectTable = resultDataTable.Clone();
                 // The result must contain a column named Select. Without it, Columns["Select"]
                 // yields null and this line throws.
-                dttr.Columns["Select"].DataType = typeof(bool);
+                boolSelectTable.Columns["Select"].DataType = typeof(bool);
 
                 for (int i = 0; i < resultDataTable.Rows.Count; i++)
                 {
-                    dttr.ImportRow(resultDataTable.Rows[i]);
+                    boolSelectTable.ImportRow(resultDataTable.Rows[i]);
                 }
 
-                return dttr;
+                return boolSelectTable;
             }
             if (lookUpType == MILookUpType.RE_AGENCY)
             {
-                DataTable dttr = resultDataTable.Clone();
-                dttr.Columns["Select"].DataType = typeof(bool);
+                DataTable boolSelectTable = resultDataTable.Clone();
+                boolSelectTable.Columns["Select"].DataType = typeof(bool);
 
                 for (int i = 0; i < resultDataTable.Rows.Count; i++)
                 {
-                    dttr.ImportRow(resultDataTable.Rows[i]);
+                    boolSelectTable.ImportRow(resultDataTable.Rows[i]);
                 }
 
-                return dttr;
+                return boolSelectTable;
             }
             if (lookUpType == MILookUpType.POLICY_ADM)
             {
-                DataTable dttr = resultDataTable.Clone();
-                dttr.Columns["Select"].DataType = typeof(bool);
+                DataTable boolSelectTable = resultDataTable.Clone();
+                boolSelectTable.Columns["Select"].DataType = typeof(bool);
 
                 for (int i = 0; i < resultDataTable.Rows.Count; i++)
                 {
-                    dttr.ImportRow(resultDataTable.Rows[i]);
+                    boolSelectTable.ImportRow(resultDataTable.Rows[i]);
                 }
 
-                return dttr;
+                return boolSelectTable;
             }
             if (lookUpType == MILookUpType.RE_SALESCHANNEL)
             {
 
-                DataTable dttr = resultDataTable.Clone();
-                dttr.Columns["Select"].DataType = typeof(bool);
+                DataTable boolSelectTable = resultDataTable.Clone();
+                boolSelectTable.Columns["Select"].DataType = typeof(bool);
 
                 for (int i = 0; i < resultDataTable.Rows.Count; i++)
                 {
-                    dttr.ImportRow(resultDataTable.Rows[i]);
+                    boolSelectTable.ImportRow(resultDataTable.Rows[i]);
                 }
 
-                return dttr;
+                return boolSelectTable;
             }
             if (lookUpType == MILookUpType.COMM_RECON_FOR_BILL_POLICY)
             {
-                DataTable dttr = resultDataTable.Clone();
-                dttr.Columns["Select"].DataType = typeof(bool);
+                DataTable boolSelectTable = resultDataTable.Clone();
+                boolSelectTable.Columns["Select"].DataType = typeof(bool);
 
                 for (int i = 0; i < resultDataTable.Rows.Count; i++)
                 {
-                    dttr.ImportRow(resultDataTable.Rows[i]);
+                    boolSelectTable.ImportRow(resultDataTable.Rows[i]);
                 }
 
-                return dttr;
+                return boolSelectTable;
             }
             return resultDataTable;
         }
